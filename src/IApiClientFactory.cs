@@ -1,0 +1,9 @@
+using System;
+
+namespace ObteDor.LanveVel.Engine.Network
+{
+    public interface IApiClientFactory : IDisposable
+    {
+        IApiClient Produce();
+    }
+}
