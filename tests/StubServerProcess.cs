@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
@@ -15,28 +14,18 @@ namespace ObteDor.LanveVel.Engine.Network.Tests
 
         public StubServerProcess()
         {
-            Address = $"http://127.0.0.1:{FreePort()}/";
-            var port = new Uri(Address).Port;
-            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "StubServer.dll")}\" {port}")
-            {
-                RedirectStandardOutput = true,
-            });
-            process.StandardOutput.ReadLine();
-        }
-
-        public string Address { get; }
-
-        /// <summary>
-        /// A port that nothing listens on once this returns.
-        /// </summary>
-        public static int FreePort()
-        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            return port;
+
+            Address = $"http://127.0.0.1:{port}/";
+            var start = new ProcessStartInfo("dotnet", $"\"{AppContext.BaseDirectory}StubServer.dll\" {port}") { RedirectStandardOutput = true };
+            process = Process.Start(start);
+            process.StandardOutput.ReadLine();
         }
+
+        public string Address { get; }
 
         public void Dispose()
         {
