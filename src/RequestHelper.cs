@@ -21,20 +21,20 @@ namespace ObteDor.LanveVel.Engine.Network
         /// <summary>
         /// The schema argument is not used; it only lets the caller's compiler infer T.
         /// </summary>
-        public static async Task<JsonRpcResponse<T>> RequestAsync<T>(this IApiClient ws, JsonRpcRequest request, T schema = default)
+        public static async Task<JsonRpcResponse<T>> RequestAsync<T>(this IApiClient client, JsonRpcRequest request, T schema = default)
         {
-            return await RequestAsyncInternal<JsonRpcResponse<T>>(ws, request);
+            return await RequestAsyncInternal<JsonRpcResponse<T>>(client, request);
         }
 
         /// <summary>
         /// Send request
         /// </summary>
-        public static async Task<JsonRpcResponse> RequestAsync(this IApiClient ws, JsonRpcRequest request)
+        public static async Task<JsonRpcResponse> RequestAsync(this IApiClient client, JsonRpcRequest request)
         {
-            return await RequestAsyncInternal<JsonRpcResponse>(ws, request);
+            return await RequestAsyncInternal<JsonRpcResponse>(client, request);
         }
 
-        private static async Task<T> RequestAsyncInternal<T>(this IApiClient ws, JsonRpcRequest request)
+        private static async Task<T> RequestAsyncInternal<T>(this IApiClient client, JsonRpcRequest request)
         {
             var encoding = Encoding.UTF8;
             // Every request is sent with Id 1, because each reply is read straight after its own
@@ -45,8 +45,8 @@ namespace ObteDor.LanveVel.Engine.Network
 
             // The send and the following receive must not be split by another send on the same
             // client, or the earlier reply is replaced.
-            await ws.SendAsync(requestMessageData);
-            var message = await ws.ReceiveAsync();
+            await client.SendAsync(requestMessageData);
+            var message = await client.ReceiveAsync();
 
             // A null reply, after an unanswered or repeated receive, makes GetString throw here.
             return JsonConvert.DeserializeObject<T>(encoding.GetString(message));
