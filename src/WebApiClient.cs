@@ -51,7 +51,7 @@ namespace ObteDor.LanveVel.Engine.Network
                     return;
                 }
 
-                if (ex.InnerException is SocketException socket && socket.ErrorCode == 10061)
+                if (ex.InnerException is SocketException socket && socket.ErrorCode == (int)SocketError.ConnectionRefused)
                 {
                     return;
                 }
