@@ -11,8 +11,8 @@ namespace ObteDor.LanveVel.Engine.Network
     {
         public static async Task SendAsync(this IApiClient client, string message, Encoding encoding = null, CancellationToken cancellationToken = default)
         {
-            encoding = encoding ?? Encoding.UTF8;
             // Defaults to UTF-8 when no encoding is passed.
+            encoding = encoding ?? Encoding.UTF8;
             ArraySegment<byte> requestMessageData = new ArraySegment<byte>(encoding.GetBytes(message));
 
             await client.SendAsync(requestMessageData, cancellationToken);
